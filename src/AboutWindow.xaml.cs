@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace digiMix18
+{
+    /// <summary>
+    /// AboutWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class AboutWindow : Window
+    {
+        public AboutWindow()
+        {
+            InitializeComponent();
+        }
+        
+        /// <summary>
+        /// Cancelling the close and hiding keeps one instance alive, so the window can be shown
+        /// again without being rebuilt.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Hide();
+            e.Cancel = true;
+        }
+    }
+
+}
