@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,6 +12,10 @@ namespace digiMix18
         public AboutWindow()
         {
             InitializeComponent();
+            Assembly asm = Assembly.GetExecutingAssembly();
+            softname.Content = asm.GetCustomAttribute<AssemblyProductAttribute>().Product;
+            version.Content = "Version " + asm.GetName().Version;
+            copyright.Content = asm.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright;
         }
         
         /// <summary>
