@@ -1,4 +1,4 @@
-// Stand-in for the digiMix18 mixer device, not the device itself: it listens on 127.0.0.1, takes
+// Stand-in for the mixer device, not the device itself: it listens on 127.0.0.1, takes
 // the program's frames one connection at a time, keeps a DSP image, a memory and the firmware
 // targets, and answers the DSP read and memory export from them with frames built by ByteX.
 using System.Net;
@@ -21,7 +21,7 @@ int target = 0;
 int port = args.Length > 0 ? int.Parse(args[0]) : IoSocketProces.DEVICE_PORT;
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
-Console.WriteLine($"digiMix18 device stand-in (not the real device) listening on 127.0.0.1:{port}");
+Console.WriteLine($"mixer device stand-in (not the real device) listening on 127.0.0.1:{port}");
 while (true)
 {
     using TcpClient client = listener.AcceptTcpClient();
