@@ -21,8 +21,7 @@ namespace digiMix18
 
             InitializeComponent();
             XCoreData.shareData();
-            // The receiver is static, so a handler is added for every form built and one message
-            // reaches them all.
+            // The receiver is static: each form adds its handler here and removes it when it closes.
             m_MsgRecver.WndProc += new EventHandler<MessageEventArgs>(WindowMsg_recevierWndProc);
         }
         
@@ -57,7 +56,7 @@ namespace digiMix18
         }
 
         /// <summary>
-        /// Choosing No leaves the read button disabled, so a new read needs the window reopened.
+        /// Whatever is chosen, the read button is enabled again for a new read.
         /// </summary>
         public void popupDialogForChoose()
         {
@@ -73,8 +72,8 @@ namespace digiMix18
                     string fname = saveDlg.FileName;
                     IOBinaryOperation.writeBinaryToFile(fname, XCoreData.coreData.m_dspRead);
                 }
-                readDSPBtn.IsEnabled = true;
             }
+            readDSPBtn.IsEnabled = true;
         }
         public void updateDeviceInfo(CDeviceInfo dev)
         {
@@ -124,6 +123,7 @@ namespace digiMix18
         }
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            m_MsgRecver.WndProc -= new EventHandler<MessageEventArgs>(WindowMsg_recevierWndProc);
             // Setting DialogResult throws unless the window was opened with ShowDialog.
             this.DialogResult = true;
         }
