@@ -55,16 +55,16 @@ namespace digiMix18
                 // length.
                 mydata[3] = (byte)len; //length
                 // Ids are split by decimal 100, not 256: app id 123 gives 1 and 23.
-                mydata[4] = (byte)((int)appID / 100);    //H
-                mydata[5] = (byte)((int)appID % 100);         //L
-                mydata[6] = (byte)((int)deviceID / 100);
-                mydata[7] = (byte)((int)deviceID % 100);
+                mydata[4] = (byte)(appID / 100);    //H
+                mydata[5] = (byte)(appID % 100);         //L
+                mydata[6] = (byte)(deviceID / 100);
+                mydata[7] = (byte)(deviceID % 100);
                 // Target 0 uses command 0xFB, every other target 0xF1.
                 byte cmd = (byte)(tindex==0?0xFB:0xF1);
                 mydata[8] = cmd; //cmd
                 mydata[9] = (byte)tindex;      //uart
-                mydata[10] = (byte)((int)sindex / 0x0100);
-                mydata[11] = (byte)(int)(sindex % 0x0100);
+                mydata[10] = (byte)(sindex / 0x0100);
+                mydata[11] = (byte)(sindex % 0x0100);
                 // Target 4 copies no payload, so its segment bytes stay zero.
                 switch (tindex)
                 {
@@ -109,18 +109,18 @@ namespace digiMix18
             mydata[1] = 0x20;   //H1
             mydata[2] = 0x03;    //H2
             mydata[3] = (byte)15; //length
-            mydata[4] = (byte)((int)appID / 100);    //H
-            mydata[5] = (byte)((int)appID % 100);         //L
-            mydata[6] = (byte)((int)deviceID / 100);
-            mydata[7] = (byte)((int)deviceID % 100);
+            mydata[4] = (byte)(appID / 100);    //H
+            mydata[5] = (byte)(appID % 100);         //L
+            mydata[6] = (byte)(deviceID / 100);
+            mydata[7] = (byte)(deviceID % 100);
             if (index == 0)
                 mydata[8] = 0xFA; //cmd
             else
                 mydata[8] = 0xF0;     //cmd
             mydata[9] = (byte)index;      //uart
             // The segment count is big-endian here, unlike the decimal split used for ids.
-            mydata[10] = (byte)((int)XCoreData.coreData.firmware_segment[index]>> 8); //seg_index           
-            mydata[11] = (byte)((int)XCoreData.coreData.firmware_segment[index] & 0xFF); //seg_index          
+            mydata[10] = (byte)(XCoreData.coreData.firmware_segment[index] >> 8); //seg_index           
+            mydata[11] = (byte)(XCoreData.coreData.firmware_segment[index] & 0xFF); //seg_index          
             mydata[12] = 0x01;   //check
             // Byte 13 is 0x15 only for index 4 and stays 0 for index above 4.
             if (index < 4)
@@ -139,10 +139,10 @@ namespace digiMix18
             mydata[1] = 0x20;   //H1
             mydata[2] = 0x03;    //H2
             mydata[3] = (byte)11; //length
-            mydata[4] = (byte)((int)appID / 100);    //H
-            mydata[5] = (byte)((int)appID % 100);         //L
-            mydata[6] = (byte)((int)deviceID / 100);
-            mydata[7] = (byte)((int)deviceID % 100);
+            mydata[4] = (byte)(appID / 100);    //H
+            mydata[5] = (byte)(appID % 100);         //L
+            mydata[6] = (byte)(deviceID / 100);
+            mydata[7] = (byte)(deviceID % 100);
             mydata[8] = 0xF8;     //cmd
             mydata[9] = (byte)0x00;      //uart         
             mydata[10] = SYNC_END;   //end
