@@ -150,15 +150,13 @@ namespace digiMix18
             CMDSender.Sendbyte(mydata);
         }
         //Send Command  0xEE
-        //Send Command  0xEE
         public static  void sendCMD_MCU_GotoRest(ushort appID, ushort deviceID)      
         {           
             int len = 12;
             LCommand lcommand = new LCommand(len ,0xEE);
-            byte[] mydata = new byte[len];                    
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;           
-            mydata = lcommand.getPackage_withoutDataArray();
+            byte[] mydata = lcommand.getPackage_withoutDataArray();
             CommLibrary.IPProces.printAryByte("command cmd byte:-- ", mydata);
             CMDSender.Sendbyte(mydata);
         }
@@ -166,15 +164,14 @@ namespace digiMix18
         public static  void sendCMD_DSP_GotoRest(int appID, int deviceID,int totalSeg)
         {
             int len = 12;
-            LCommand lcommand = new LCommand(12, 0xF2);
+            LCommand lcommand = new LCommand(len, 0xF2);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
-            byte[] mydata = new byte[len];
             byte[] buffer = new byte[2];
             // The segment total is split by decimal 100, e.g. 322 gives 3 and 22.
             buffer[0] = (byte)(totalSeg / 100);
             buffer[1] = (byte)(totalSeg % 100);
-            mydata = lcommand.getPackage_withDataArray(buffer);
+            byte[] mydata = lcommand.getPackage_withDataArray(buffer);
             CommLibrary.IPProces.printAryByte("send cmd dsp goto reset command cmd byte:-- ", mydata);
             CMDSender.Sendbyte(mydata);
         }
@@ -188,8 +185,7 @@ namespace digiMix18
             LCommand lcommand = new LCommand(len, 0xF3);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
-            byte[] mydata = new byte[len];                    
-            mydata = lcommand.getPackage_withDataArray(fileData, index);
+            byte[] mydata = lcommand.getPackage_withDataArray(fileData, index);
             CommLibrary.IPProces.printAryByte("cmd DSP send byte send  dsp firmwareUpdate-- ", mydata);
             CMDSender.Sendbyte(mydata);
         }
@@ -201,12 +197,11 @@ namespace digiMix18
             LCommand lcommand = new LCommand(len, 0xF4);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
-            byte[] mydata = new byte[len];
             byte[] buffer = new byte[2];
             // 0x03, 0x16 is 322 split by decimal 100, matching MAX_DSP_Package.
             buffer[0] = 0x03;
             buffer[1] = 0x16;
-            mydata = lcommand.getPackage_withDataArray(buffer);
+            byte[] mydata = lcommand.getPackage_withDataArray(buffer);
             CommLibrary.IPProces.printAryByte("command cmd byte:-- ", mydata);
             CMDSender.Sendbyte(mydata);
         }
@@ -217,8 +212,7 @@ namespace digiMix18
             LCommand lcommand = new LCommand(len, 0x66);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID =deviceID;
-            byte[] mydata = new byte[len];
-            mydata = lcommand.getPackage_withoutDataArray();
+            byte[] mydata = lcommand.getPackage_withoutDataArray();
             CommLibrary.IPProces.printAryByte("memory export to file command cmd byte:-- ", mydata);
             CMDSender.Sendbyte(mydata);            
         }
@@ -229,8 +223,7 @@ namespace digiMix18
             LCommand lcommand = new LCommand(len, 0x69);   
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
-            byte[] mydata = new byte[len];
-            mydata = lcommand.getPackage_withDataMemory(rData);
+            byte[] mydata = lcommand.getPackage_withDataMemory(rData);
             CMDSender.Sendbyte(mydata);
         }
 
@@ -264,8 +257,7 @@ namespace digiMix18
                 Debug.WriteLine("No find the window,or the handle is null");
                 return ;
             }
-            CommLibrary.COPYDATASTRUCT cds;
-            cds = new CommLibrary.COPYDATASTRUCT();
+            CommLibrary.COPYDATASTRUCT cds = new CommLibrary.COPYDATASTRUCT();
             cds.dLength = tdata.Length;
             cds.preWph = hCMD;	//mcu1
             cds.preWpl = lCMD;         //dsp
@@ -290,8 +282,7 @@ namespace digiMix18
                 Debug.WriteLine("No find the window,or the handle is null");
                 return ;
             }
-            CommLibrary.COPYDATASTRUCT cds;
-            cds = new CommLibrary.COPYDATASTRUCT();
+            CommLibrary.COPYDATASTRUCT cds = new CommLibrary.COPYDATASTRUCT();
             cds.preWph = hCMD;	//mcu1
             cds.preWpl = lCMD;         //dsp
             cds.hData = IntPtr.Zero;

@@ -30,8 +30,7 @@ namespace digiMix18
             // preWph holds the event kind and preWpl the segment index.
             if (e.Message == FinalConst.USER_MSG_DSP_FirmwareRead)
             {
-                COPYDATASTRUCT cds = new COPYDATASTRUCT();
-                cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, cds.GetType());
+                COPYDATASTRUCT cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
                 switch (cds.preWph)
                 {
                     case FinalConst.MSG_DSP_Reading:
