@@ -60,7 +60,7 @@ namespace digiMix18
                 mydata[6] = (byte)(deviceID / 100);
                 mydata[7] = (byte)(deviceID % 100);
                 // Target 0 uses command 0xFB, every other target 0xF1.
-                byte cmd = (byte)(tindex==0?0xFB:0xF1);
+                byte cmd = (byte)(tindex==0?FinalConst.CMD_UPDATE_PROGRAMING_MCU1:FinalConst.CMD_UPDATE_PROGRAMING_DSP_MCU2);
                 mydata[8] = cmd; //cmd
                 mydata[9] = (byte)tindex;      //uart
                 mydata[10] = (byte)(sindex / 0x0100);
@@ -69,16 +69,16 @@ namespace digiMix18
                 switch (tindex)
                 {
                     case 0:
-                        Array.Copy(XCoreData.coreData.getArayData(0,sindex), 0, mydata, 12, 1024);
+                        Array.Copy(XCoreData.coreData.getArayData(0,sindex), 0, mydata, 12, FinalConst.Firmware_Max_len);
                         break;
                     case 1:
-                        Array.Copy(XCoreData.coreData.getArayData(1,sindex), 0, mydata, 12, 1024);
+                        Array.Copy(XCoreData.coreData.getArayData(1,sindex), 0, mydata, 12, FinalConst.Firmware_Max_len);
                         break;
                     case 2:
-                        Array.Copy(XCoreData.coreData.getArayData(2,sindex), 0, mydata, 12, 1024);
+                        Array.Copy(XCoreData.coreData.getArayData(2,sindex), 0, mydata, 12, FinalConst.Firmware_Max_len);
                         break;
                     case 3:
-                        Array.Copy(XCoreData.coreData.getArayData(3,sindex), 0, mydata, 12, 1024);
+                        Array.Copy(XCoreData.coreData.getArayData(3,sindex), 0, mydata, 12, FinalConst.Firmware_Max_len);
                         break;
                     case 4:
                         break;
@@ -114,9 +114,9 @@ namespace digiMix18
             mydata[6] = (byte)(deviceID / 100);
             mydata[7] = (byte)(deviceID % 100);
             if (index == 0)
-                mydata[8] = 0xFA; //cmd
+                mydata[8] = FinalConst.CMD_READY_PREPARE_MCU1; //cmd
             else
-                mydata[8] = 0xF0;     //cmd
+                mydata[8] = FinalConst.CMD_READY_PREPARE_MCU2;     //cmd
             mydata[9] = (byte)index;      //uart
             // The segment count is big-endian here, unlike the decimal split used for ids.
             mydata[10] = (byte)(XCoreData.coreData.firmware_segment[index] >> 8); //seg_index           
@@ -143,7 +143,7 @@ namespace digiMix18
             mydata[5] = (byte)(appID % 100);         //L
             mydata[6] = (byte)(deviceID / 100);
             mydata[7] = (byte)(deviceID % 100);
-            mydata[8] = 0xF8;     //cmd
+            mydata[8] = FinalConst.CMD_ENTER_PROGRAM_MCU1;     //cmd
             mydata[9] = (byte)0x00;      //uart         
             mydata[10] = SYNC_END;   //end
             CommLibrary.IPProces.printAryByte("sendCMD_Begin_enterProgram command cmd byte:-- ", mydata);
@@ -153,7 +153,7 @@ namespace digiMix18
         public static  void sendCMD_MCU_GotoRest(ushort appID, ushort deviceID)      
         {           
             int len = 12;
-            LCommand lcommand = new LCommand(len ,0xEE);
+            LCommand lcommand = new LCommand(len ,FinalConst.CMD_MCU_IAP_Enter_IN_App);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;           
             byte[] mydata = lcommand.getPackage_withoutDataArray();
@@ -164,7 +164,7 @@ namespace digiMix18
         public static  void sendCMD_DSP_GotoRest(int appID, int deviceID,int totalSeg)
         {
             int len = 12;
-            LCommand lcommand = new LCommand(len, 0xF2);
+            LCommand lcommand = new LCommand(len, FinalConst.CMD_DSP_EnterUpdateBegin);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
             byte[] buffer = new byte[2];
@@ -180,9 +180,9 @@ namespace digiMix18
         public static   void sendCMD_DSP_FirmwareUpdate(int index, byte[] fileData,int appID , int deviceID)
         {
             // 0x40F is 1039: an 11-byte header, 1024 data bytes, index and check bytes, end byte.
-            int len = 0x000040f;
+            int len = FinalConst.Firmware_DSP_TransLen;
 
-            LCommand lcommand = new LCommand(len, 0xF3);
+            LCommand lcommand = new LCommand(len, FinalConst.CMD_DSP_DO_PROGRAM);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
             byte[] mydata = lcommand.getPackage_withDataArray(fileData, index);
@@ -194,7 +194,7 @@ namespace digiMix18
         {
 
             int len = 12;
-            LCommand lcommand = new LCommand(len, 0xF4);
+            LCommand lcommand = new LCommand(len, FinalConst.CMD_Read_DSPCode);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
             byte[] buffer = new byte[2];
@@ -208,8 +208,8 @@ namespace digiMix18
         
         public static void readExportAllMemory_toFile()
         {
-            int len = 0x0000a;
-            LCommand lcommand = new LCommand(len, 0x66);
+            int len = FinalConst.MIN_LEN_PACK;
+            LCommand lcommand = new LCommand(len, FinalConst.CMD_MemoryExport);
             lcommand.ID_Machine = appID;
             lcommand.Device_ID =deviceID;
             byte[] mydata = lcommand.getPackage_withoutDataArray();
@@ -220,7 +220,7 @@ namespace digiMix18
         public static void sendCMD_ImportAllMemory(byte[] rData,int appID,int deviceID)
         {
             int len = 0x00bcb;
-            LCommand lcommand = new LCommand(len, 0x69);   
+            LCommand lcommand = new LCommand(len, FinalConst.CMD_MemoryImport);   
             lcommand.ID_Machine = appID;
             lcommand.Device_ID = deviceID;
             byte[] mydata = lcommand.getPackage_withDataMemory(rData);

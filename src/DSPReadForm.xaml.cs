@@ -41,7 +41,7 @@ namespace digiMix18
                     case FinalConst.MSG_DSP_ReadFinish:
                         {
                             // 322 is the progress bar maximum and MAX_DSP_Package.
-                            pbar.Value = 322;
+                            pbar.Value = FinalConst.MAX_DSP_Package;
                             rdspLb.Text = "100%";
                             this.popupDialogForChoose();                                                       
 
