@@ -10,8 +10,11 @@ const int MemoryPerPacket = 3004;
 // Frame sizes by the command at byte 8; byte 3 only holds the low byte of the length.
 var sizes = new Dictionary<int, int>
 {
-    [0xEE] = 12, [0xF2] = 12, [0xF4] = 12, [0x66] = 10, [0xF8] = 11, [0xFA] = 15, [0xF0] = 15,
-    [0xFB] = 1040, [0xF1] = 1040, [0xF3] = 1039, [0x69] = 3019,
+    [FinalConst.CMD_MCU_IAP_Enter_IN_App] = 12, [FinalConst.CMD_DSP_EnterUpdateBegin] = 12,
+    [FinalConst.CMD_Read_DSPCode] = 12, [FinalConst.CMD_MemoryExport] = FinalConst.MIN_LEN_PACK,
+    [FinalConst.CMD_ENTER_PROGRAM_MCU1] = 11, [FinalConst.CMD_READY_PREPARE_MCU1] = 15, [FinalConst.CMD_READY_PREPARE_MCU2] = 15,
+    [FinalConst.CMD_UPDATE_PROGRAMING_MCU1] = 1040, [FinalConst.CMD_UPDATE_PROGRAMING_DSP_MCU2] = 1040,
+    [FinalConst.CMD_DSP_DO_PROGRAM] = FinalConst.Firmware_DSP_TransLen, [FinalConst.CMD_MemoryImport] = FinalConst.Meory_Per_Packeg_len,
 };
 byte[] dsp = new byte[FinalConst.MAX_DSP_Package * FinalConst.MAX_DSP_Read_OneSeg];
 byte[] memory = new byte[FinalConst.Memory_Max_Package * MemoryPerPacket];
@@ -58,44 +61,44 @@ void take(NetworkStream stream)
     Console.Write($"0x{cmd:X2} ({frame.Length} bytes) app {frame[4] * 100 + frame[5]} device {frame[6] * 100 + frame[7]}: ");
     switch (cmd)
     {
-        case 0xEE:
+        case FinalConst.CMD_MCU_IAP_Enter_IN_App:
             Console.WriteLine("reset into program mode");
             break;
-        case 0xF8:
+        case FinalConst.CMD_ENTER_PROGRAM_MCU1:
             Console.WriteLine("enter program");
             break;
-        case 0xF2:
+        case FinalConst.CMD_DSP_EnterUpdateBegin:
             Console.WriteLine($"DSP update of {frame[9] * 100 + frame[10]} segments");
             break;
-        case 0xFA:
-        case 0xF0:
+        case FinalConst.CMD_READY_PREPARE_MCU1:
+        case FinalConst.CMD_READY_PREPARE_MCU2:
             target = frame[9];
             targets[target] = new byte[(frame[10] * 0x100 + frame[11]) * FinalConst.Firmware_Max_len];
             Console.WriteLine($"target {target} ready for {frame[10] * 0x100 + frame[11]} segments");
             break;
-        case 0xFB:
-        case 0xF1:
+        case FinalConst.CMD_UPDATE_PROGRAMING_MCU1:
+        case FinalConst.CMD_UPDATE_PROGRAMING_DSP_MCU2:
             int seg = frame[10] * 0x100 + frame[11];
             Array.Copy(frame, 12, targets[frame[9]], seg * FinalConst.Firmware_Max_len, FinalConst.Firmware_Max_len);
             Console.WriteLine($"target {frame[9]} segment {seg}");
             break;
-        case 0xF3:
+        case FinalConst.CMD_DSP_DO_PROGRAM:
             int index = frame[9] * 100 + frame[10];
             int start = index * FinalConst.Firmware_Max_len;
             Array.Copy(frame, 11, dsp, start, Math.Min(FinalConst.Firmware_Max_len, dsp.Length - start));
             Console.WriteLine($"DSP segment {index} written");
             break;
-        case 0xF4:
+        case FinalConst.CMD_Read_DSPCode:
             for (int i = 0; i < FinalConst.MAX_DSP_Package; i++)
                 reply(stream, frame, 271, FinalConst.CMD_Read_DSPCode, i, dsp, FinalConst.MAX_DSP_Read_OneSeg);
             Console.WriteLine($"DSP code sent in {FinalConst.MAX_DSP_Package} replies");
             break;
-        case 0x66:
+        case FinalConst.CMD_MemoryExport:
             for (int i = 0; i < FinalConst.Memory_Max_Package; i++)
                 reply(stream, frame, FinalConst.Meory_Per_Packeg_len, FinalConst.CMD_MemoryExportAck, i, memory, MemoryPerPacket);
             Console.WriteLine($"memory sent in {FinalConst.Memory_Max_Package} replies");
             break;
-        case 0x69:
+        case FinalConst.CMD_MemoryImport:
             int packet = frame[11] * 0x100 + frame[12];
             Array.Copy(frame, 13, memory, packet * MemoryPerPacket, MemoryPerPacket);
             Console.WriteLine($"memory packet {packet} written");
