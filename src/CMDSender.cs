@@ -108,7 +108,7 @@ namespace digiMix18
             mydata[0] = 0x01;    //H0
             mydata[1] = 0x20;   //H1
             mydata[2] = 0x03;    //H2
-            mydata[3] = (byte)15; //length
+            mydata[3] = 15; //length
             mydata[4] = (byte)(appID / 100);    //H
             mydata[5] = (byte)(appID % 100);         //L
             mydata[6] = (byte)(deviceID / 100);
@@ -138,13 +138,13 @@ namespace digiMix18
             mydata[0] = 0x01;    //H0
             mydata[1] = 0x20;   //H1
             mydata[2] = 0x03;    //H2
-            mydata[3] = (byte)11; //length
+            mydata[3] = 11; //length
             mydata[4] = (byte)(appID / 100);    //H
             mydata[5] = (byte)(appID % 100);         //L
             mydata[6] = (byte)(deviceID / 100);
             mydata[7] = (byte)(deviceID % 100);
             mydata[8] = FinalConst.CMD_ENTER_PROGRAM_MCU1;     //cmd
-            mydata[9] = (byte)0x00;      //uart         
+            mydata[9] = 0x00;      //uart         
             mydata[10] = SYNC_END;   //end
             CommLibrary.IPProces.printAryByte("sendCMD_Begin_enterProgram command cmd byte:-- ", mydata);
             CMDSender.Sendbyte(mydata);

@@ -84,7 +84,7 @@ namespace digiMix18
         public void updatePrecent(int index)
         {
             int a = (int)this.pbar.Maximum;
-            double pre = (double)(index+1) / (double)a;
+            double pre = (double)(index+1) / a;
             int pret = (int)(pre * 100.0);
             rdspLb.Text = String.Format("{0}%", pret);            
         }
